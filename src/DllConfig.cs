@@ -12,8 +12,8 @@ namespace MinoTia.DllConfig
         public DllConfig(string path, string newConfig)
         {
             _libCompat = true;
-            _oldConfig = AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE").ToString();
-            Switch(path + "\\" + newConfig);
+            _oldConfig = AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE") as string;
+            Switch(System.IO.Path.Combine(path, newConfig));
         }
 
         protected void Switch(string config)
@@ -25,12 +25,15 @@ namespace MinoTia.DllConfig
                 // skipped silently and the new file path is set but not read.
                 FieldInfo reset1 = typeof (ConfigurationManager).GetField("s_initState", BindingFlags.Static | BindingFlags.NonPublic);
                 FieldInfo reset2 = typeof(ConfigurationManager).GetField("s_configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-                if (reset1 != null && reset2 != null)
+                Type paths = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigPaths");
+                FieldInfo reset3 = paths == null ? null : paths.GetField("s_current", BindingFlags.Static | BindingFlags.NonPublic);
+                if (reset1 != null && reset2 != null && reset3 != null)
                 {
-                    // Clearing both cached fields makes the next settings lookup rebuild from the
+                    // Clearing the three cached fields makes the next settings lookup rebuild from the
                     // file named in APP_CONFIG_FILE.
                     reset1.SetValue(null, null);
                     reset2.SetValue(null, null);
+                    reset3.SetValue(null, null);
                 }
             }
         }
